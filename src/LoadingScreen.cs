@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LoadingScreen : MonoBehaviour {
+    void Awake() {
+        StaticManager.loadingScreen = this;
+    }
+}
