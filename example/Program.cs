@@ -162,7 +162,7 @@ public static class Program {
             }
         }
         else if (words[0] != "" && !Act(words[0], words.Length > 1 ? Find(words[1]) : null, argument)) {
-            Console.WriteLine("cannot " + line.Trim());
+            Console.WriteLine(("cannot " + words[0] + " " + (words.Length > 1 ? words[1] : "")).TrimEnd());
         }
         PlayerLoop.Frame();
     }
