@@ -111,7 +111,6 @@ namespace UnityEngine {
 
     public class AsyncOperation {
         internal Task task;
-        public bool isDone => task.IsCompleted;
     }
 
     public class MonoBehaviour : Behaviour {
