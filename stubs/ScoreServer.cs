@@ -33,7 +33,6 @@ public class ScoreServer : IDisposable {
             }
             var table = best.OrderByDescending(p => p.Value.score).Select(p => new { name = p.Key, p.Value.network, p.Value.score });
             byte[] answer = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(new { scores = table }));
-            context.Response.ContentType = "application/json";
             context.Response.OutputStream.Write(answer);
             context.Response.Close();
         }

@@ -45,7 +45,6 @@ namespace UnityEngine {
 
         internal GameObject Copy() {
             GameObject copy = new GameObject(name) { activeSelf = activeSelf };
-            copy.transform.localPosition = transform.localPosition;
             foreach (Component component in components.Skip(1)) {
                 copy.components.Add(component.CopyTo(copy));
             }
@@ -263,7 +262,7 @@ namespace UnityEngine.Networking {
     }
 
     public class UnityWebRequest : IDisposable {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
+        public enum Result { Success, ConnectionError, ProtocolError }
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         string url;
         WWWForm form;
