@@ -631,8 +631,8 @@ public class UIController : MonoBehaviour {
     }
 
     public void UpdateInsertNameField() {
-        // A name needs at least 3 characters before it can be accepted.
-        acceptNameButton.interactable = insertNameField.text.Length > 2;
+        // A name needs at least 3 characters, '@' and spaces aside, before it can be accepted.
+        acceptNameButton.interactable = insertNameField.text.Replace("@", "").Replace(" ", "").Length > 2;
     }
 
     public void ButtonAcceptRequestNamePanel() {

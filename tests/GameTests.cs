@@ -132,6 +132,7 @@ public class GameTests : IDisposable {
     [Fact]
     public void NameRequestNeedsThreeCharactersAndSavesTheCleanName() {
         Assert.Contains("AcceptNameButton disabled", Run(NameField + "Al", "show"));
+        Assert.Contains("AcceptNameButton disabled", Run(NameField + "Bo @", "show"));
         Run(NameField + "Al @ice", "select Canvas/RequestNamePanel/NetworkDropdown 2", Accept);
         Assert.Equal("Alice", StaticManager.databaseManager.GetCurrentUsername());
         Assert.Equal(2, StaticManager.databaseManager.GetCurrentNetwork());
