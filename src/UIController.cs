@@ -542,8 +542,7 @@ public class UIController : MonoBehaviour {
     }
 
     private void ResetHints() {
-        int savedHint = PlayerPrefs.GetInt(currentLevel.id + "_Hints", 0);
-        lastRevealedHint = savedHint;
+        lastRevealedHint = PlayerPrefs.GetInt(currentLevel.id + "_Hints", 0);
 
         for (int i = 0; i < hintTexts.Length; i++) {
             ShowHint(i < lastRevealedHint && i < currentLevel.hints.Length, i);
